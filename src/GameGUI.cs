@@ -914,8 +914,8 @@ public class GameGUI : MonoBehaviour
         {
             Vector3 tempPos;
             Quaternion tempRot;
-            int random1 = UnityEngine.Random.Range(0, GameGUI.puzzletiles - 1);
-            int random2 = UnityEngine.Random.Range(0, GameGUI.puzzletiles - 1);
+            int random1 = UnityEngine.Random.Range(0, GameGUI.puzzletiles);
+            int random2 = UnityEngine.Random.Range(0, GameGUI.puzzletiles);
             GameObject tile1 = GameGUI.arrayTilesInPuzzle[random1];
             GameObject tile2 = GameGUI.arrayTilesInPuzzle[random2];
 

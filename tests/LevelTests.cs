@@ -89,6 +89,19 @@ public class LevelTests
         string.Join(",", new[] { pose.p.x, pose.p.y, pose.p.z, pose.r.x, pose.r.y, pose.r.z, pose.r.w }.Select(f => f.ToString("0.000")));
 
     [Fact]
+    public void World7ShuffleCanMoveTheLastTile()
+    {
+        bool moved = false;
+        for (int seed = 1; seed <= 5 && !moved; seed++)
+        {
+            Play.Open(6, 0, seed);
+            Vector3 last = GameGUI.arrayTilesInPuzzle[GameGUI.puzzletiles - 1].transform.position;
+            moved = last.x != 10 * 0.179f || last.y != 0 || last.z != 10 * 0.179f;
+        }
+        Assert.True(moved);
+    }
+
+    [Fact]
     public void World7LineOffsetsLiteralAnglesAndUnknownCodes()
     {
         // World7/2.txt: adjustx=1, adjustgy=2, a tile with the unknown code Q at (0,0,0) and a
