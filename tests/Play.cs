@@ -26,7 +26,6 @@ internal static class Play
         GameGUI.globalLevel = level;
         SnapView.isSnapView = false;
         GamePlay.otherversion = OtherVersion.standard;
-        Screen.SetResolution(1024, 768, false);
         Random.InitState(seed);
         return GameScene.Open();
     }
