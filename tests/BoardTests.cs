@@ -14,7 +14,7 @@ public class BoardTests
         Play.Tiles[0].SetActive(false);
         Play.Tiles.First(t => t.activeSelf && Play.Grid(t).tile == Play.Grid(Play.Tiles[0]).tile).SetActive(false);
         GameObject[] left = Play.Tiles.Where(t => t.activeSelf).ToArray();
-        string[] before = left.Select(t => Place(t.transform.position)).ToArray();
+        string[] before = left.Select(Play.Pose).ToArray();
         GameGUI.selectedtile = left[0];
         GameGUI.selectedeffect.SetActive(true);
 
@@ -22,7 +22,7 @@ public class BoardTests
 
         Assert.Null(GameGUI.selectedtile);
         Assert.False(GameGUI.selectedeffect.activeSelf);
-        string[] after = left.Select(t => Place(t.transform.position)).ToArray();
+        string[] after = left.Select(Play.Pose).ToArray();
         Assert.Equal(before.OrderBy(p => p), after.OrderBy(p => p));
         Assert.NotEqual(before, after);
         Assert.False(Play.AnyTileAboveItsMatch());
@@ -30,8 +30,6 @@ public class BoardTests
         gameGui.setupOpenTilesArray2d();
         Assert.True(gameGui.anyOpenTileHasAnOpenMatch2d());
     }
-
-    private static string Place(Vector3 p) => p.x.ToString("0.000") + "," + p.y.ToString("0.000") + "," + p.z.ToString("0.000");
 
     [Fact]
     public void ReshuffleUnderNineTilesPacksThemIntoTwoColumns()

@@ -75,8 +75,8 @@ public class LevelTests
             (new Vector3(0, 10 * k, 0), Quaternion.Euler(0, 270, 0)), (new Vector3(10 * k, 10 * k, 0), Quaternion.Euler(0, 90, 0)),
             (new Vector3(0, 0, 10 * k), Quaternion.Euler(0, 30, 0)), (new Vector3(10 * k, 0, 10 * k), Quaternion.Euler(0, -30, 0))
         };
-        Assert.Equal(poses.Select(Pose).OrderBy(p => p), Play.Tiles.Select(t => Pose((t.transform.position, t.transform.rotation))).OrderBy(p => p));
-        Assert.Contains(Play.Tiles, t => Pose((t.transform.position, t.transform.rotation)) != Pose(poses[System.Array.IndexOf(Play.Tiles, t)]));
+        Assert.Equal(poses.Select(Play.Pose).OrderBy(p => p), Play.Tiles.Select(Play.Pose).OrderBy(p => p));
+        Assert.Contains(Play.Tiles, t => Play.Pose(t) != Play.Pose(poses[System.Array.IndexOf(Play.Tiles, t)]));
 
         Assert.Equal(60f, GameObject.Find("GameCamera").GetComponent<Camera>().fieldOfView);
         Assert.Equal(Quaternion.Euler(10, 45, 0), gameGui.centroCamera.transform.rotation);
@@ -84,9 +84,6 @@ public class LevelTests
             || GameGUI.dragonringeffect.activeSelf || GameGUI.fountaineffect.activeSelf);
         Assert.Equal(29000, GameGUI.star3Points);
     }
-
-    private static string Pose((Vector3 p, Quaternion r) pose) =>
-        string.Join(",", new[] { pose.p.x, pose.p.y, pose.p.z, pose.r.x, pose.r.y, pose.r.z, pose.r.w }.Select(f => f.ToString("0.000")));
 
     [Fact]
     public void World7ShuffleCanMoveTheLastTile()
@@ -110,7 +107,7 @@ public class LevelTests
         const float k = 0.179f;
 
         var expected = new[] { (new Vector3(1 * k, 2 * k, 0), Quaternion.Euler(0, 0, 0)), (new Vector3(11 * k, 2 * k, 5 * k), Quaternion.Euler(10, 20, 30)) };
-        Assert.Equal(expected.Select(Pose).OrderBy(p => p), Play.Tiles.Select(t => Pose((t.transform.position, t.transform.rotation))).OrderBy(p => p));
+        Assert.Equal(expected.Select(Play.Pose).OrderBy(p => p), Play.Tiles.Select(Play.Pose).OrderBy(p => p));
     }
 
     [Fact]

@@ -57,6 +57,14 @@ internal static class Play
         Tiles.Where(t => t.activeSelf).Select(Grid).Any(b => b.tile == a.tile && b.depth == a.depth - 1
             && System.Math.Abs(b.row - a.row) <= 1 && System.Math.Abs(b.column - a.column) <= 1));
 
+    /// <summary>
+    /// A tile's position and rotation as text, for comparing places as sets.
+    /// </summary>
+    public static string Pose(GameObject tile) => Pose((tile.transform.position, tile.transform.rotation));
+
+    public static string Pose((Vector3 p, Quaternion r) pose) =>
+        string.Join(",", new[] { pose.p.x, pose.p.y, pose.p.z, pose.r.x, pose.r.y, pose.r.z, pose.r.w }.Select(f => f.ToString("0.000")));
+
     public static void AssertNear(Vector3 expected, Vector3 actual)
     {
         Assert.Equal(expected.x, actual.x, 3);
