@@ -389,8 +389,12 @@ public class GameGUI : MonoBehaviour
         gameCamera = GameObject.Find("GameCamera");
         effectCamera = GameObject.Find("EffectCamera");
 
-        // Saving happens on every level start, not only on a win.
-        SaveLastChapterLevel();
+        // Saving happens on every level start, not only on a win. At launch, before started is
+        // set, no level has started and the saved progress stays as it is.
+        if (GameGUI.started)
+        {
+            SaveLastChapterLevel();
+        }
 
         // Counter runs every 0.01 seconds of game time, one point per call, so a 3000-point start
         // nominally lasts about 30 seconds.

@@ -12,12 +12,16 @@ public class LevelTests
     public void LaunchSendsThePlayerToStartGameOneFrameLater()
     {
         GameGUI.started = false;
+        GameGUI.globalChapter = -1;
+        PlayerPrefs.SetInt("worldNumber", 2);
         GameScene.Open();
         Assert.Equal(GameScene.Name, SceneManager.GetActiveScene().name);
 
         Play.Frames(1);
 
         Assert.Equal("startGame", SceneManager.GetActiveScene().name);
+        // the launch keeps the progress saved by the last level played
+        Assert.Equal(2, PlayerPrefs.GetInt("worldNumber", -1));
     }
 
     [Fact]
